@@ -442,7 +442,7 @@ internal partial class PortalViewModel :
 			"Clear all local license data?\r\nThis will remove cached license information from this machine. The license key information will be lost.",
 			"Clear License Data",
 			TWMessageBoxButtons.YesNo);
-		if (result == ShowPromptResult.Yes)
+		if (result == TWDialogResult.Yes)
 		{
 			ClearLicenseData();
 		}
@@ -498,7 +498,7 @@ internal partial class PortalViewModel :
 			"Deactivate the current license?\r\nYou may reinstall it or transfer the license to another machine after deactivation.\r\nThe license key will remain visible for troubleshooting.",
 			"Current License Deactivate",
 			TWMessageBoxButtons.YesNo);
-		if (result == ShowPromptResult.Yes)
+		if (result == TWDialogResult.Yes)
 		{
 			Deactivate_license();
 		}

@@ -73,7 +73,7 @@ internal partial class ProductDetailsViewModel:ObservableObject, IProductDetails
         // an empty string.
         AuthorizationType = _info?.AuthorizationType switch
         {
-            AuthorizationType.KeyBased => "LicenseKey-based",
+            jalvoLor.AuthorizationType.KeyBased => "LicenseKey-based",
             null => string.Empty,
             _ => "User-based"
         };

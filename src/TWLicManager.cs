@@ -2,8 +2,6 @@ using LicenseSpring;
 using Microsoft.Extensions.Options;
 using Serilog;
 using jalvoLor.Common;
-using jalvoLor.Exceptions;
-using jalvoLor.Models;
 
 namespace jalvoLor
 {
@@ -11,7 +9,7 @@ namespace jalvoLor
     /// TWLicManager is a wrapper around the LicenseSpring LicenseManager class.
     /// It provides a simplified interface for managing licenses in the product.
     /// </summary>
-    internal class TWLicManager : ITWLicManager, IDisposable
+    internal class TWLicManager : ITWLicManager, ITWLicenseServer, IDisposable
     {
         private readonly TWLicConfig _config;
         private bool _disposedValue;
@@ -610,7 +608,7 @@ namespace jalvoLor
                     ProductCode = productDetails?.ProductCode,
                     AuthorizationType = productDetails != null ? productDetails.AuthorizationType.ToAuthType() : (AuthorizationType?)null,
                     IsTrialAllowed = productDetails?.IsTrialAllowed,
-                    VersionInfo = productDetails != null ? productDetails.VersionInfo.ToVersionInfo() : (VersionInfo)null,
+                    VersionInfo = productDetails != null ? productDetails.VersionInfo.ToVersionInfo() : (TWVersionInfo)null,
                     TrialPeriod = productDetails?.TrialPeriod,
                     LicenseFileFullPath = licFilePath,
                     Days_Since_Check = _licenseManager?.CurrentLicense()?.DaysPassedSinceLastCheck(),

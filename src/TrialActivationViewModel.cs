@@ -2,7 +2,7 @@ using System.ComponentModel.DataAnnotations;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using LicenseSpring;
-using daldeRex;
+using twLogging;
 
 namespace jalvoLor;
 

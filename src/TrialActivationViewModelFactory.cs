@@ -1,5 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
-using daldeRex;
+using twLogging;
 
 namespace jalvoLor;
 

@@ -9,7 +9,7 @@ namespace jalvoLor
     /// Describes one downloadable release. Setters are internal, so only code in this assembly
     /// fills the values; other callers only read them.
     /// </summary>
-    public class TwVersionInfo
+    public class TWVersionInfo
     {
         /// <summary>
         /// DisplayName supplies the label shown wherever these properties are listed, so renaming a
