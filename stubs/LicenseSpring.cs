@@ -191,7 +191,7 @@ namespace LicenseSpring
 
         public string LicenseFilePath()
         {
-            var configured = _configuration.ExtendedOptions?.LicenseFilePath;
+            var configured = _configuration.ExtendedOptions.LicenseFilePath;
             return string.IsNullOrEmpty(configured) ? Path.Combine(DataLocation, LicenseFileName) : configured;
         }
 
