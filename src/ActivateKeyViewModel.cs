@@ -18,6 +18,8 @@ internal class ActivateKeyViewModel : ObservableValidator, IActivateKeyViewModel
     internal const string _lM_PASS_ACIVATE = "License activated successfully.";
 
     private bool _activateEnable;
+    private string? _activatedMessage;
+    private bool? _activatedSuccess;
     private string _entryKey = default!;
 
     private readonly ITWLicManager _licenseManager;
@@ -35,9 +37,9 @@ internal class ActivateKeyViewModel : ObservableValidator, IActivateKeyViewModel
     [Description("Activate the license using the provided key.")]
     public IAsyncRelayCommand ActivateAsync { get; private set; }
 
-    public string? ActivatedMessage { get; private set; }
+    public string? ActivatedMessage { get => _activatedMessage; private set => SetProperty(ref _activatedMessage, value); }
 
-    public bool? ActivatedSuccess { get; private set; }
+    public bool? ActivatedSuccess { get => _activatedSuccess; private set => SetProperty(ref _activatedSuccess, value); }
 
     /// <summary>
     /// The setter skips equal values so bindings only see a change notification when the enabled

@@ -21,9 +21,12 @@ public class ScreenTests
 		Assert.True(view.ValidateKeyEntry().Item1);
 		Assert.True(view.ActivateEnable);
 
+		var changed = new List<string?>();
+		view.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
 		await view.ActivateAsync.ExecuteAsync(null);
 		Assert.False(view.ActivatedSuccess);
 		Assert.Equal("License Authorization is not a key type.", view.ActivatedMessage);
+		Assert.Equal([nameof(view.ActivatedMessage), nameof(view.ActivatedSuccess)], changed);
 	}
 
 	[Fact]
