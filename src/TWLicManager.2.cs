@@ -273,9 +273,14 @@ namespace jalvoLor
                 _log.Error("No current license to activate for the given key");
                 return new LMOptional<bool>(false, "No current license to activate");
             }
+            if (_licenseManager == null)
+            {
+                _log.Error("LicenseManager instance is null, cannot activate license");
+                return new LMOptional<bool>(false, "LicenseManager Not Initialized");
+            }
             try
             {
-                _licenseManager?.ActivateLicense(id);
+                _licenseManager.ActivateLicense(id);
                 LicenseStatusChanged?.Invoke(this);
                 return true;
             }
@@ -326,7 +331,6 @@ namespace jalvoLor
                     _log.Error("Failed to create LicenseID from key entry");
                     return new LMOptional<bool>(false, "Failed to create LicenseID from key entry");
                 }
-                LicenseSpring.LicenseManager.GetInstance().ActivateLicense(myId);
                 var license = _licenseManager?.ActivateLicense(myId);
                 if (license == null)
                 {
@@ -336,6 +340,7 @@ namespace jalvoLor
                 }
                 else
                 {
+                    LicenseStatusChanged?.Invoke(this);
                     return new LMOptional<bool>(true);
                 }
             }

@@ -298,9 +298,15 @@ namespace jalvoLor
                 return new LMOptional<bool>(false, "No current license to activate");
             }
 
+            if (_licenseManager == null)
+            {
+                _logger.Error("LicenseManager instance is null, cannot activate license");
+                return new LMOptional<bool>(false, "LicenseManager Not Initialized");
+            }
+
             try
             {
-                _licenseManager?.ActivateLicense(id);
+                _licenseManager.ActivateLicense(id);
                 LicenseStatusChanged?.Invoke(this);
                 // Success is reported as soon as ActivateLicense returns without throwing. No
                 // status check follows.
@@ -353,9 +359,6 @@ namespace jalvoLor
                 }
 
                 // Activate the license
-                LicenseManager.GetInstance().ActivateLicense(licenseID);
-
-                // Fetch the activated license
                 var activatedLicense = _licenseManager?.ActivateLicense(licenseID);
 
                 if (activatedLicense == null)
