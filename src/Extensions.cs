@@ -162,7 +162,7 @@ internal static class Extensions
         // With Don't Fragment set, a reply that would need fragmenting fails instead of being
         // split up. The 32-byte buffer keeps the packet small.
         var options = new PingOptions(128, true); // TTL = 128, Don't Fragment = true
-        var pingSender = new Ping();
+        using var pingSender = new Ping();
         var buffer = new byte[32];
         PingReply? reply = null;
         try

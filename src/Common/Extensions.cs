@@ -232,7 +232,7 @@ internal static class Extensions
                 return true;
             }
         } catch(Exception ex) {
-            Log.Error("PingException", ex);
+            Log.Error(ex, "PingException");
         }
         Log.Debug($"PingHost {host} failed {reply?.Status.ToString() ?? string.Empty}");
         return false;
