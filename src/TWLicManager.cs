@@ -50,8 +50,7 @@ namespace jalvoLor
                 // the cache on each call, and a faulted result from its catch path is cached too.
                 if (_licenseInfo == null)
                 {
-                    var optLicenseInfo = GetLicenseInfo();
-                    _licenseInfo = optLicenseInfo.Value;
+                    _licenseInfo = GetLicenseInfo().Value;
                 }
 
                 return _licenseInfo;
@@ -84,8 +83,6 @@ namespace jalvoLor
             _config = config.Value;
 
             _logger = logger ?? throw new ArgumentNullException(nameof(logger), "Logger is null, cannot create LicenseManager");
-
-            _config = config.Value;
 
             // The library configuration must exist before the manager is initialized, because
             // initialization consumes it.
@@ -240,8 +237,6 @@ namespace jalvoLor
 
             try
             {
-                // GetLicenseInfo and ActivateLicenseByKey call LicenseManager.GetInstance directly
-                // instead of using the stored manager.
                 manager = LicenseManager.GetInstance();
                 manager.Initialize(licConfiguration);
 
@@ -537,7 +532,7 @@ namespace jalvoLor
             catch (Exception ex)
             {
                 _logger.Error("GetTrialLicense:", ex);
-                return new LMOptional<bool>(false, ex.Message); ;
+                return new LMOptional<bool>(false, ex.Message);
             }
 
             try
@@ -562,7 +557,7 @@ namespace jalvoLor
             catch (Exception ex)
             {
                 _logger.Error("ActivateLicense:", ex);
-                return new LMOptional<bool>(false, ex.Message); ;
+                return new LMOptional<bool>(false, ex.Message);
             }
 
         }
@@ -583,10 +578,6 @@ namespace jalvoLor
 
             try
             {
-                var instance = LicenseManager.GetInstance();
-                var location = instance.DataLocation;
-                var licFileName = instance.LicenseFileName;
-
                 ProductDetails productDetails = _licenseManager.GetProductDetails(true, true);
                 var licenseType = _licenseManager?.CurrentLicense()?.Type();
 
@@ -609,9 +600,9 @@ namespace jalvoLor
                     LicenseType = licenseType.HasValue ? licenseType.Value.ToLicenseType() : LSRLicenseType.Unknown,
                     ProductName = productDetails?.ProductName,
                     ProductCode = productDetails?.ProductCode,
-                    AuthorizationType = productDetails != null ? productDetails.AuthorizationType.ToAuthType() : (AuthorizationType?)null,
+                    AuthorizationType = productDetails != null ? productDetails.AuthorizationType.ToAuthType() : null,
                     IsTrialAllowed = productDetails?.IsTrialAllowed,
-                    VersionInfo = productDetails != null ? productDetails.VersionInfo.ToVersionInfo() : (TWVersionInfo)null,
+                    VersionInfo = productDetails != null ? productDetails.VersionInfo.ToVersionInfo() : null,
                     TrialPeriod = productDetails?.TrialPeriod,
                     LicenseFileFullPath = licFilePath,
                     Days_Since_Check = _licenseManager?.CurrentLicense()?.DaysPassedSinceLastCheck(),
@@ -641,10 +632,7 @@ namespace jalvoLor
 
                 LicenseInfo = licInfo;
 
-
-                var retOpt = new LMOptional<LicenseInfo>(licInfo);
-
-                return retOpt;
+                return new LMOptional<LicenseInfo>(licInfo);
             }
             catch (Exception ex)
             {
@@ -657,8 +645,7 @@ namespace jalvoLor
                     Faulted = true,
                 };
                 _logger.Error("GetLicenseInfo:", ex);
-                var retOpt = new LMOptional<LicenseInfo>(laex, ex.Message);
-                return retOpt;
+                return new LMOptional<LicenseInfo>(laex, ex.Message);
             }
         }
 
@@ -862,7 +849,7 @@ namespace jalvoLor
             {
                 // Task.Run moves the blocking IsOnline call off the caller's thread. An exception
                 // inside it is rethrown by the await and turned into false below.
-                bool result = await Task.Run<bool>(() =>
+                bool result = await Task.Run(() =>
                 {
                     // With no manager, the service is reported as down.
                     return _licenseManager?.IsOnline(false) ?? false;

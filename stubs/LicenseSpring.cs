@@ -156,7 +156,6 @@ namespace LicenseSpring
     public interface ILicenseManager
     {
         string DataLocation { get; set; }
-        string LicenseFileName { get; }
 
         ILicense ActivateLicense(LicenseID licenseID);
         void ClearLocalStorage();
@@ -180,7 +179,7 @@ namespace LicenseSpring
 
         public string DataLocation { get; set; } = string.Empty;
 
-        public string LicenseFileName => "License.key";
+        private string LicenseFileName => "License.key";
 
         public static LicenseManager GetInstance() => _instance;
 
