@@ -168,7 +168,7 @@ internal static class Extensions
         try
         {
             // Send the ping request asynchronously
-            reply = await pingSender.SendPingAsync(host, Extensions.PINGTIMOUT, buffer, options);
+            reply = await pingSender.SendPingAsync(host, PINGTIMOUT, buffer, options);
             // Any status other than Success, including a timeout, falls through to the failure log
             // and returns false rather than throwing.
             if (reply is not null && reply.Status == IPStatus.Success)

@@ -63,7 +63,7 @@ internal static class LicExtensions
         {
             list.AddRange(customFields.Where(cf => cf != null)
                                      .Select(cf => cf == null ? null : new CustomField(cf.Name, cf.Value))
-                                      .Where(cf => (object)cf != null));
+                                      .Where(cf => cf != null));
         }
 
         return list;

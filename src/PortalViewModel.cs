@@ -352,9 +352,8 @@ internal partial class PortalViewModel :
 			ActivatedMessage = _lM_PASS_ACIVATE;
 		}
 
-		var licInfo = _licenseManager.LicenseInfo;
 		// On success the displayed key comes from the manager, not from user input.
-		LicenseKey = licInfo?.LicenseKey;
+		LicenseKey = _licenseManager.LicenseInfo?.LicenseKey;
 
 	}
 
@@ -420,7 +419,7 @@ internal partial class PortalViewModel :
 	public (bool, List<ValidationResult>?) ValidateKeyEntry() {
 		// MemberName must equal the property name so the validator finds the attributes on
 		// EntryKey.
-		var context = new ValidationContext(this) { MemberName = "EntryKey" };
+		var context = new ValidationContext(this) { MemberName = nameof(EntryKey) };
 		var results = new List<ValidationResult>();
 		// Only validate non-empty keys; empty key means we're clearing the entry
 		var isValid = !EntryKey.IsNullOrEmpty() &&

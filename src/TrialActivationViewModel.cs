@@ -173,8 +173,7 @@ internal partial class TrialActivationViewModel :
             ActivatedMessage = _lM_PASS_ACIVATE;
             // The key is read from LicenseInfo after activation, so LicenseKey stays null if no
             // licence info is present.
-            var lic = _licenseManager.LicenseInfo;
-            LicenseKey = lic?.LicenseKey;
+            LicenseKey = _licenseManager.LicenseInfo?.LicenseKey;
         }
     }
     #endregion

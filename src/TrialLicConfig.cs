@@ -16,7 +16,7 @@ public static class LMan
     public static void Initialize(ITWLicManager instance)
     {
         // Calling this again replaces the previous instance for every caller.
-        LMan.Instance = instance;
+        Instance = instance;
     }
 }
 public class TrialLicConfig

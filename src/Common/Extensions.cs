@@ -96,7 +96,7 @@ internal static class Extensions
         object[] attributes = field[0].GetCustomAttributes(typeof(DescriptionAttribute), false);
         // Only the first Description attribute is used.
         return attributes is {Length: > 0}
-            ? ((DescriptionAttribute)attributes.ElementAt<object>(0)).Description
+            ? ((DescriptionAttribute)attributes.ElementAt(0)).Description
             : value.ToString();
     }
 
@@ -200,8 +200,7 @@ internal static class Extensions
         try {
             // Parse accepts only IP literals. A host name throws, is caught, and is reported as
             // not up.
-            var host2 = System.Net.IPAddress.Parse(host);
-            return PingHost(host2);
+            return PingHost(System.Net.IPAddress.Parse(host));
         } catch(Exception ex) {
             Log.Error($"PingHost {ex.Message}");
             // Fail and Assume Not Up.
