@@ -25,7 +25,7 @@ public class CurrentLicenseViewModelTests
 			Days_Remaining = 12,
 			StartDate = start,
 			IsSubscriptionGracePeriodStarted = false,
-			LicenseFileFullPath = Path.Combine(host.Folder, "License.key"),
+			LicenseFileFullPath = host.LicenseFile,
 		});
 
 		Assert.Contains(string.Empty, changed);
